@@ -42,7 +42,7 @@ namespace Belnelia.EnterpriseConnect.AtAdapter.PIMS
             try
             {
                 XmlElement request = Variables(variables);
-                string date = DateTime.ParseExact(request["InventoryDateRequested"].InnerText.Trim(), "M/d/yyyy", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
+                string date = DateTime.ParseExact(request["InventoryDateRequested"].InnerText, "M/d/yyyy", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
                 string model = request["MODELID"].InnerText;
                 string location = request["LOCATION"].InnerText;
                 using (OdbcConnection connection = Connect())
