@@ -18,14 +18,16 @@ tester()
     printf '%s\n' "$@" 9 | timeout 60 mono PimsRemoteTester.exe
 }
 
-# check NAME OUTPUT EXPECTED [LOGGED]: OUTPUT holds EXPECTED and, if given, the newest event-log entry holds LOGGED.
+# check NAME OUTPUT EXPECTED [LOGGED]: OUTPUT holds EXPECTED and, if given, a new event-log entry holds LOGGED.
 check()
 {
-    if grep -qF -- "$3" <<< "$2" && { [ -z "$4" ] || grep -qF -- "$4" "$(ls -v "$work"/log/Application/*.log | tail -1)"; }; then
+    newest=$(ls -v "$work"/log/Application/*.log | tail -1)
+    if grep -qF -- "$3" <<< "$2" && { [ -z "$4" ] || { [ "$newest" != "$logged" ] && grep -qF -- "$4" "$newest"; }; }; then
         passed=$((passed + 1))
     else
         failed=$((failed + 1)); echo "FAILED: $1"
     fi
+    logged=$newest
 }
 
 pinv()
